@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+#region Scene Loader
+/// <summary>
+/// Makes the named loaded scene active so newly created objects and lighting belong to it.
+/// </summary>
+public class SetActiveScene : MonoBehaviour {
+	#region Variables and Objects
+	public string SceneName; // always the level name
+	#endregion
+
+	#region Consolidated Code
+	void Start()
+	{
+		Scene TempScene = SceneManager.GetSceneByName(SceneName);
+		SceneManager.SetActiveScene(TempScene);
+	}
+	#endregion
+	}
+#endregion
