@@ -42,7 +42,7 @@ public class LevelCreator : MonoBehaviour
 
     int FindCharacterDetails(Level CurrentLevel, int Index)
     {
-        // Units not found among Orcs, Knights or Skeletons get 100 HP; Goblins are not searched.
+        // Units not found among Orcs, Knights, Skeletons or Goblins get 100 HP.
         tempHP = 100;
         if (MetaData.Instance.Orcs.Find(j => j.Prefab == CurrentLevel.TeamB[Index].ObjPrefab) != null)
         {
@@ -55,6 +55,10 @@ public class LevelCreator : MonoBehaviour
         else if (MetaData.Instance.Skeletons.Find(j => j.Prefab == CurrentLevel.TeamB[Index].ObjPrefab) != null)
         {
             tempHP = MetaData.Instance.Skeletons.Find(j => j.Prefab == CurrentLevel.TeamB[Index].ObjPrefab).HP;
+        }
+        else if (MetaData.Instance.Goblins.Find(j => j.Prefab == CurrentLevel.TeamB[Index].ObjPrefab) != null)
+        {
+            tempHP = MetaData.Instance.Goblins.Find(j => j.Prefab == CurrentLevel.TeamB[Index].ObjPrefab).HP;
         }
         return tempHP;
     }
@@ -75,6 +79,10 @@ public class LevelCreator : MonoBehaviour
         else if (MetaData.Instance.Skeletons.Find(j => j.Prefab == CurrentLevel.TeamB[Index].ObjPrefab) != null)
         {
             temptype = MetaData.Instance.Skeletons.Find(j => j.Prefab == CurrentLevel.TeamB[Index].ObjPrefab).Type;
+        }
+        else if (MetaData.Instance.Goblins.Find(j => j.Prefab == CurrentLevel.TeamB[Index].ObjPrefab) != null)
+        {
+            temptype = MetaData.Instance.Goblins.Find(j => j.Prefab == CurrentLevel.TeamB[Index].ObjPrefab).Type;
         }
         return temptype;
     }

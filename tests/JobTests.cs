@@ -1,0 +1,2 @@
+using Xunit;
+public class JobTests { [Fact] public void Placeholder() { } }
