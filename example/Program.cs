@@ -1,6 +1,7 @@
 // The start: dotnet run --project example -- ARGS. It plays a placement and a battle through the
 // scripts, printing what the screens show.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,7 +16,7 @@ public static class Program
     {
         bool sandbox = false;
         int army = 0, level = 1;
-        var actions = new System.Collections.Generic.List<string[]>();
+        var actions = new List<(string Name, Teams Team, int Row, int Column, int Index)>();
         try
         {
             for (int i = 0; i < args.Length; i++)
@@ -25,8 +26,17 @@ public static class Program
                     case "sandbox": sandbox = true; break;
                     case "level": level = int.Parse(args[++i]); break;
                     case "army": army = int.Parse(args[++i]); break;
-                    case "A": case "B": actions.Add(new[] { args[i], args[++i], args[++i] }); break;
-                    case "clear": actions.Add(new[] { "clear", args[++i] }); break;
+                    case "A":
+                    case "B":
+                        int[] cell = args[i + 1].Split(',').Select(int.Parse).ToArray();
+                        if (cell.Length != 2 || cell.Any(n => n < 0 || n > 3))
+                        {
+                            throw new FormatException(args[i + 1]);
+                        }
+                        actions.Add((args[i] + " " + args[i + 1] + " " + args[i + 2], TeamOf(args[i]), cell[0], cell[1], int.Parse(args[i + 2])));
+                        i += 2;
+                        break;
+                    case "clear": actions.Add(("clear " + args[++i], TeamOf(args[i]), 0, 0, 0)); break;
                     default: throw new FormatException(args[i]);
                 }
             }
@@ -47,36 +57,33 @@ public static class Program
         PrintRoster();
         PrintScreen();
 
-        foreach (string[] action in actions)
+        foreach (var action in actions)
         {
-            Teams team = (action[0] == "clear" ? action[1] : action[0]) == "A" ? Teams.TEAM_A : Teams.TEAM_B;
-            if (Player.ShowTeam(team))
+            if (Player.ShowTeam(action.Team))
             {
                 PrintRoster();
             }
-            if (action[0] == "clear")
+            Console.Write(action.Name + ": ");
+            if (action.Name.StartsWith("clear"))
             {
-                Player.Clear(team);
-                Console.WriteLine("clear " + action[1] + ":");
+                Player.Clear(action.Team);
+                Console.WriteLine("grid cleared");
+            }
+            else if (Player.RosterButton(action.Index) == null)
+            {
+                Console.WriteLine("no unit with index " + action.Index);
+                continue;
+            }
+            else if (!Player.Place(action.Team, action.Row, action.Column, action.Index))
+            {
+                CharacterButton button = Player.RosterButton(action.Index);
+                Console.WriteLine(button.Name.text + " is locked, badge " + button.RankIcon.sprite.name + ": needs rank " + RankName(button.RankIcon.sprite));
+                continue;
             }
             else
             {
-                int[] cell = action[1].Split(',').Select(int.Parse).ToArray();
-                int index = int.Parse(action[2]);
-                CharacterButton button = Player.RosterButton(index);
-                Console.Write(string.Join(" ", action) + ": ");
-                if (button == null)
-                {
-                    Console.WriteLine("no unit with index " + index);
-                    continue;
-                }
-                if (!Player.Place(team, cell[0], cell[1], index))
-                {
-                    Console.WriteLine(button.Name.text + " is locked, badge " + button.RankIcon.sprite.name + ": needs rank " + RankName(button.RankIcon.sprite));
-                    continue;
-                }
-                UIGridCell clicked = Player.Cell(team, cell[0], cell[1]);
-                Console.WriteLine("cell " + action[1] + " holds " + (clicked.Occupied ? UnitName(clicked.Cell_Grid.ObjPrefab) : "nobody"));
+                UIGridCell clicked = Player.Cell(action.Team, action.Row, action.Column);
+                Console.WriteLine("cell " + action.Row + "," + action.Column + " holds " + (clicked.Occupied ? UnitName(clicked.Cell_Grid.ObjPrefab) : "nobody"));
             }
             PrintScreen();
         }
@@ -84,7 +91,7 @@ public static class Program
         if (!Player.Play())
         {
             Console.WriteLine("Play is disabled: " + (sandbox ? "both teams need troops" : "team A needs troops"));
-            return 1;
+            return 0;
         }
         Console.WriteLine("Play: the battle scene loads");
 
@@ -123,6 +130,8 @@ public static class Program
         Console.WriteLine("Reminder for " + reminder.FireDate.ToString("yyyy-MM-dd HH:mm") + " (" + reminder.RepeatInterval + "): " + reminder.AlertBody);
         return 0;
     }
+
+    static Teams TeamOf(string name) => name == "A" ? Teams.TEAM_A : name == "B" ? Teams.TEAM_B : throw new FormatException(name);
 
     static void PrintRoster()
     {

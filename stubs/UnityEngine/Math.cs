@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
     public struct Vector3
@@ -33,7 +32,6 @@ namespace UnityEngine
         public void Normalize() => this = normalized;
 
         public static float Dot(Vector3 a, Vector3 b) => Num.Vector3.Dot(a.N, b.N);
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         internal static Vector3 Inverse(Vector3 v) => new Vector3(1f / v.x, 1f / v.y, 1f / v.z);
 
@@ -90,7 +88,6 @@ namespace UnityEngine
         // b first, then a.
         public static Quaternion operator *(Quaternion a, Quaternion b) => From(a.N * b.N);
         public static Vector3 operator *(Quaternion q, Vector3 v) => Vector3.From(Num.Vector3.Transform(v.N, q.N));
-        public override string ToString() => $"({x:F5}, {y:F5}, {z:F5}, {w:F5})";
     }
 
     public struct Bounds

@@ -55,7 +55,6 @@ namespace UnityEngine
     {
         public readonly Collider collider;
         internal Collision(Collider collider) { this.collider = collider; }
-        public GameObject gameObject => collider.gameObject;
     }
 
     public static class LayerMask

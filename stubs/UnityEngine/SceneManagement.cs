@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
         public string name { get; }
         public int buildIndex { get; }
-        public bool IsValid() => name != null;
     }
 
     public static class SceneManager
