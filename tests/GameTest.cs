@@ -27,6 +27,17 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    // Opens the placement screen, places the units (team, row, column, roster index) and presses Play.
+    protected static void PlayBattle(bool sandbox, int army, int level, params (Teams, int, int, int)[] units)
+    {
+        Player.Open(sandbox, army, level);
+        foreach (var (team, row, column, index) in units)
+        {
+            Player.Place(team, row, column, index);
+        }
+        Assert.True(Player.Play());
+    }
+
     protected static string Counter => Player.Placement.GridBlocksAmount.text;
 
     protected static bool Occupied(Teams team, int row, int column) => Player.Cell(team, row, column).Occupied;

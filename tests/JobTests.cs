@@ -91,10 +91,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job05_PlayHandsBothTeamsOverSavesTheCoinsAndLoadsTheBattle()
     {
-        Player.Open(false, 0, 1);
-        Player.Place(A, 0, 0, 1);
-        Player.Place(A, 0, 1, 2);
-        Assert.True(Player.Play());
+        PlayBattle(false, 0, 1, (A, 0, 0, 1), (A, 0, 1, 2));
 
         Assert.Equal(2, GameManager.Instance.TeamA.Count);
         Assert.Equal(2, GameManager.Instance.TeamB.Count);
@@ -111,11 +108,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job06_UnitsRegisterFightAndTheDeadLeaveListsGridAndCounts()
     {
-        Player.Open(true, 0, 1);
-        Player.Place(A, 0, 0, 1);
-        Player.Place(A, 0, 1, 2);
-        Player.Place(B, 3, 3, 1);
-        Player.Play();
+        PlayBattle(true, 0, 1, (A, 0, 0, 1), (A, 0, 1, 2), (B, 3, 3, 1));
         Frames(5);
         BattleManager battle = BattleManager.Instance;
         Assert.Equal((2, 1), (battle.TeamA_AI.Count, battle.TeamB_AI.Count));
@@ -140,11 +133,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job07_LevelVictoryTurnsOnTheActionCameraPaysTheSurvivorsAndCompletesTheTask()
     {
-        Player.Open(false, 0, 1);
-        Player.Place(A, 0, 0, 1);
-        Player.Place(A, 0, 1, 2);
-        Player.Place(A, 1, 0, 1);
-        Player.Play();
+        PlayBattle(false, 0, 1, (A, 0, 0, 1), (A, 0, 1, 2), (A, 1, 0, 1));
         MatrixGrid grid = null;
         bool slowMotion = false;
         Assert.True(Player.RunBattle(() =>

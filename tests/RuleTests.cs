@@ -58,11 +58,7 @@ public class RuleTests : GameTest
     [Fact]
     public void SandboxBattleShowsTheWinnerAndReturnsToTheMainSceneWithoutRewards()
     {
-        Player.Open(true, 0, 1);
-        Player.Place(A, 0, 0, 1);
-        Player.Place(A, 0, 1, 2);
-        Player.Place(B, 3, 3, 1);
-        Player.Play();
+        PlayBattle(true, 0, 1, (A, 0, 0, 1), (A, 0, 1, 2), (B, 3, 3, 1));
         string status = null;
         Assert.True(Player.RunBattle(() =>
         {
@@ -78,9 +74,7 @@ public class RuleTests : GameTest
     [Fact]
     public void DefeatEndsTheLevelAsLostWithoutReward()
     {
-        Player.Open(false, 3, 2);
-        Player.Place(A, 0, 0, 2);
-        Player.Play();
+        PlayBattle(false, 3, 2, (A, 0, 0, 2));
         MatrixGrid grid = null;
         Assert.True(Player.RunBattle(() => grid ??= Object.FindObjectOfType<MatrixGrid>()));
         Assert.Equal("DEFEAT", grid.StatusMessage.text);
@@ -93,12 +87,7 @@ public class RuleTests : GameTest
     [Fact]
     public void AnExplosionHurtsEveryEnemyInItsRadiusAndNoFriend()
     {
-        Player.Open(true, 0, 1);
-        Player.Place(A, 0, 0, 1);
-        Player.Place(B, 0, 0, 1);
-        Player.Place(B, 1, 0, 1);
-        Player.Place(B, 3, 3, 1);
-        Player.Play();
+        PlayBattle(true, 0, 1, (A, 0, 0, 1), (B, 0, 0, 1), (B, 1, 0, 1), (B, 3, 3, 1));
         Frames(3);
         AIBehaviour friend = BattleManager.Instance.TeamA_AI[0].AI;
         AIBehaviour[] enemies = BattleManager.Instance.TeamB_AI.Select(e => e.AI).ToArray();
@@ -118,11 +107,7 @@ public class RuleTests : GameTest
     [Fact]
     public void TargetSearchPassesOverCrowdedEnemiesAndCanKeepToTheCurrentAttackers()
     {
-        Player.Open(true, 0, 1);
-        Player.Place(A, 0, 0, 1);
-        Player.Place(B, 3, 3, 1);
-        Player.Place(B, 0, 0, 1);
-        Player.Play();
+        PlayBattle(true, 0, 1, (A, 0, 0, 1), (B, 3, 3, 1), (B, 0, 0, 1));
         Frames(3);
         BattleManager battle = BattleManager.Instance;
         AIBehaviour attacker = battle.TeamA_AI[0].AI;
