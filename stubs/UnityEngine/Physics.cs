@@ -105,6 +105,7 @@ namespace UnityEngine
             }
 
             List<Collider> colliders = LiveColliders();
+            bool[] moving = colliders.ConvertAll(c => c.GetComponent<Rigidbody>() != null).ToArray();
             var now = new HashSet<(int, int)>();
             var started = new List<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
@@ -112,8 +113,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    bool moving = a.GetComponent<Rigidbody>() != null || b.GetComponent<Rigidbody>() != null;
-                    if (moving && a.gameObject != b.gameObject && a.Overlaps(b))
+                    if ((moving[i] || moving[j]) && a.gameObject != b.gameObject && a.Overlaps(b))
                     {
                         var pair = (a.GetInstanceID(), b.GetInstanceID());
                         now.Add(pair);
