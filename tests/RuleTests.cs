@@ -96,6 +96,7 @@ public class RuleTests : GameTest
         GameObject bombPrefab = Scenes.UnitPrefab("Orcs", 3).GetComponent<AIWeapon>().BulletPrefab;
         Transform bomb = PoolManager.Pools["Projectiles"].Spawn(bombPrefab, new Vector3(14.3f, 1f, 45f), Quaternion.identity);
         var bullet = bomb.GetComponent<ProjectileBullet>();
+        Assert.Same(bullet.FireSound, bomb.GetComponent<AudioSource>().lastOneShot);
         (bullet.BulletDamage, bullet.ExplosionRadius, bullet.LayerIndex) = (30f, 6f, 1 << 9);
         Frames(1);
 

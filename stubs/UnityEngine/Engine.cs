@@ -66,7 +66,7 @@ namespace UnityEngine
 
         static bool Runs(MonoBehaviour b) => !b.destroyed && b.awoken && b.enabled && b.gameObject.activeInHierarchy;
 
-        static void Awaken(Component c)
+        internal static void Awaken(Component c)
         {
             if (c.destroyed || c.awoken || !c.gameObject.activeInHierarchy)
             {

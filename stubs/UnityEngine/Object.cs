@@ -35,12 +35,18 @@ namespace UnityEngine
 
         public override string ToString() => name;
 
+        // As the engine does, an active clone is awoken (Awake, then OnEnable) before it returns.
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             GameObject source = original is Component c ? c.gameObject : (GameObject)(Object)original;
+            int first = Engine.Components.Count;
             GameObject clone = Engine.Clone(source, out var map);
             clone.transform.position = position;
             clone.transform.rotation = rotation;
+            foreach (Component made in Engine.Components.GetRange(first, Engine.Components.Count - first))
+            {
+                Engine.Awaken(made);
+            }
             return (T)map[original];
         }
 
