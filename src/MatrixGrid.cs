@@ -57,6 +57,7 @@ public class MatrixGrid : MonoBehaviour
     Boolean LastState;
     int CoinsReward;
     int XPReward;
+    bool BattleEnded;
     #endregion
 
     #region Consolidated Code
@@ -204,14 +205,16 @@ public class MatrixGrid : MonoBehaviour
 
     IEnumerator CheckBattle(Teams team)
     {
-        // The one second wait lets units still dying be removed before the count is rechecked.
+        // The one second wait lets units still dying be removed before the count is rechecked;
+        // only the first check that finds a team empty ends the battle.
         yield return new WaitForSeconds(1f);
 
         switch (team)
         {
             case Teams.TEAM_A:
-                if (TeamA.Count == 0)
+                if (TeamA.Count == 0 && !BattleEnded)
                 {
+                    BattleEnded = true;
                     StatusPanel.SetActive(true);
                     // no exp here
                     if (GameManager.Instance.Sandbox)
@@ -227,8 +230,9 @@ public class MatrixGrid : MonoBehaviour
                 }
                 break;
             case Teams.TEAM_B:
-                if (TeamB.Count == 0)
+                if (TeamB.Count == 0 && !BattleEnded)
                 {
+                    BattleEnded = true;
                     StatusPanel.SetActive(true);
 
                     // checking the gamemode
@@ -280,8 +284,7 @@ public class MatrixGrid : MonoBehaviour
     }
 
     /// <summary>
-    /// Rewards add the Price and RewardXP of surviving Team A units; totals add to earlier values
-    /// because the fields are never cleared.
+    /// Rewards add the Price and RewardXP of surviving Team A units.
     /// </summary>
     void CalculateBonusReward()
     {

@@ -85,6 +85,21 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void LastEnemiesFallingTogetherPayTheVictoryOnce()
+    {
+        PlayBattle(false, 0, 1, (A, 0, 0, 1));
+        Frames(3);
+        foreach (AIBehaviours enemy in BattleManager.Instance.TeamB_AI)
+        {
+            enemy.AI.ReceiveDamage(1000f); // both die on their first state machine pass
+        }
+        MatrixGrid grid = null;
+        Assert.True(Player.RunBattle(() => grid ??= Object.FindObjectOfType<MatrixGrid>()));
+        Assert.Equal(("100", "10"), (grid.BonusCoins.text, grid.BonusXP.text));
+        Assert.Equal((1000, 10, Rank.RECRUIT), (SaveData.Instance.Coins, SaveData.Instance.XP, SaveData.Instance.CurrentRank));
+    }
+
+    [Fact]
     public void AnExplosionHurtsEveryEnemyInItsRadiusAndNoFriend()
     {
         PlayBattle(true, 0, 1, (A, 0, 0, 1), (B, 0, 0, 1), (B, 1, 0, 1), (B, 3, 3, 1));
