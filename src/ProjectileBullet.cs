@@ -62,6 +62,7 @@ public class ProjectileBullet : MonoBehaviour {
         if(isExplosive && !Exploded) {
             Exploded = true;
             ActivateExplosion();
+            DespawnObject(DestroyTime);
         }
         else if(Col.gameObject.layer == LayerIndex) {
             Col.GetComponent<AIBehaviour>().ReceiveDamage(BulletDamage);

@@ -118,6 +118,14 @@ public class RuleTests : GameTest
         Assert.Equal(new[] { 90f, 90f, 120f }, enemies.OrderBy(e => e.Row * 4 + e.Column).Select(e => e.HP));
         Assert.Equal(120f, friend.HP);
         Assert.False(bomb.gameObject.activeSelf);
+
+        // A bomb that meets an arrow in flight bursts on the arrow's trigger and is despawned too.
+        Transform arrow = PoolManager.Pools["Projectiles"].Spawn(Scenes.UnitPrefab("Orcs", 2).GetComponent<AIWeapon>().BulletPrefab,
+            new Vector3(-20f, 1f, -20f), Quaternion.identity);
+        arrow.GetComponent<ProjectileBullet>().LayerIndex = 9;
+        bomb = PoolManager.Pools["Projectiles"].Spawn(bombPrefab, arrow.position, Quaternion.identity);
+        Frames(1);
+        Assert.False(bomb.gameObject.activeSelf);
     }
 
     [Fact]
