@@ -201,8 +201,9 @@ public class BattleManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Pass i accepts only targets with at most i attackers, so a nearer target can replace a
-    /// farther one as the limit grows; AttackersCount bounds the passes.
+    /// Pass i accepts only targets with at most i attackers, and the first pass that finds one
+    /// returns the nearest of them, so attackers spread over the least attacked enemies;
+    /// AttackersCount bounds the passes.
     /// </summary>
     Transform SearchForTargetNPC(int AttackersCount, List<AIBehaviours> Targets_POI, Vector3 CurrentPos, AIBehaviour Attacker_NPC)
     {
@@ -224,6 +225,10 @@ public class BattleManager : MonoBehaviour
                     closestDistanceSqr = dSqrToTarget;
                     bestTarget = Targets_POI[j].AITransform;
                 }
+            }
+            if (bestTarget != null)
+            {
+                break;
             }
         }
         return bestTarget;

@@ -131,16 +131,18 @@ public class RuleTests : GameTest
     [Fact]
     public void TargetSearchPassesOverCrowdedEnemiesAndCanKeepToTheCurrentAttackers()
     {
-        PlayBattle(true, 0, 1, (A, 0, 0, 1), (B, 3, 3, 1), (B, 0, 0, 1));
+        PlayBattle(true, 0, 1, (A, 0, 0, 1), (A, 0, 1, 1), (B, 3, 3, 1), (B, 0, 0, 1));
         Frames(3);
         BattleManager battle = BattleManager.Instance;
         AIBehaviour attacker = battle.TeamA_AI[0].AI;
         AIBehaviour near = battle.TeamB_AI.Find(e => e.AI.Row == 3).AI, far = battle.TeamB_AI.Find(e => e.AI.Row == 0).AI;
 
         Assert.Same(near.transform, battle.FindNearestNPC(Teams.TEAM_A, attacker.transform, attacker, false));
-        near.CurrentAttackers = 1; // as many as team A has units
+        near.CurrentAttackers = 1; // the less attacked enemy comes first, however far
         Assert.Same(far.transform, battle.FindNearestNPC(Teams.TEAM_A, attacker.transform, attacker, false));
-        near.CurrentAttackers = 0;
+        (near.CurrentAttackers, far.CurrentAttackers) = (2, 2); // as many as team A has units
+        Assert.Null(battle.FindNearestNPC(Teams.TEAM_A, attacker.transform, attacker, false));
+        (near.CurrentAttackers, far.CurrentAttackers) = (0, 0);
         attacker.AssignAttacker(far.transform, far);
         Assert.Same(far.transform, battle.FindNearestNPC(Teams.TEAM_A, attacker.transform, attacker, true));
     }
