@@ -118,7 +118,7 @@ public class AIBehaviour : MonoBehaviour {
         Shadow = GetComponentInChildren<SwiftShadow>(); //Class in charge of simple projected shadows
 
         //Chache wait for seconds for optimization
-        UpdateDelay = new WaitForSeconds(0.05f);
+        UpdateDelay = new WaitForSeconds(AIUpdateDelay);
         
         // The random delay is drawn once and cached, so each character keeps one fixed delay for
         // its lifetime.
@@ -198,8 +198,8 @@ public class AIBehaviour : MonoBehaviour {
                 break;
             }
 
-            // Each pass waits 0.05 seconds of scaled time, so the 0.1 added to timers per tick
-            // runs those timers about twice as fast as real seconds.
+            // Each pass waits AIUpdateDelay seconds of scaled time; at the default 0.05 the 0.1
+            // added to timers per tick runs those timers about twice as fast as real seconds.
             yield return UpdateDelay;
         }
     }
@@ -451,10 +451,10 @@ public class AIBehaviour : MonoBehaviour {
         }
         else {
             for (int i = 0; i < AIAttackers.Count; i++) {
-                // Only the last list entry sets the result, so the outcome depends on whether the
-                // final attacker is the current target.
+                // The current target is kept when it is one of the attackers.
                 if(AIAttackers[i].AI.Equals(TargetAI_B)) {
                     TargetState = true;
+                    break;
                 }
                 else {
                     TargetState = false;

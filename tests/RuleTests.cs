@@ -146,4 +146,21 @@ public class RuleTests : GameTest
         attacker.AssignAttacker(far.transform, far);
         Assert.Same(far.transform, battle.FindNearestNPC(Teams.TEAM_A, attacker.transform, attacker, true));
     }
+
+    [Fact]
+    public void AUnitKeepsATargetThatIsAmongItsAttackers()
+    {
+        PlayBattle(true, 0, 1, (A, 0, 0, 1), (B, 0, 0, 1), (B, 0, 1, 1));
+        Frames(3);
+        BattleManager battle = BattleManager.Instance;
+        AIBehaviour unit = battle.TeamA_AI[0].AI;
+        AIBehaviour target = battle.TeamB_AI.Find(e => e.AI.Column == 0).AI, other = battle.TeamB_AI.Find(e => e.AI.Column == 1).AI;
+        unit.AssignAttacker(target.transform, target);
+        unit.AssignAttacker(other.transform, other); // nearer, and the last entry
+        (unit.TargetAI_B, unit.TargetAI_T, unit.AIState, unit.VerifyTime) = (target, target.transform, AIBehaviour.States.CHASING, 2.95f);
+
+        Frames(210); // the state machine starts after 3.5 to 4 seconds and checks the target at once
+        Assert.Same(target, unit.TargetAI_B);
+        Assert.Equal(AIBehaviour.States.CHASING, unit.AIState);
+    }
 }
