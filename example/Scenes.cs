@@ -4,7 +4,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using IxdaRen.SwiftShadows;
+using LostPolygon.SwiftShadows;
 using Pathfinding;
 using Pathfinding.RVO;
 using PathologicalGames;

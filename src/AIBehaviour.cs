@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Pathfinding;
-using IxdaRen.SwiftShadows;
+using LostPolygon.SwiftShadows;
 
 //Defines character behavior using a FSM with Idle, Walking, Combat and Dead states
 public class AIBehaviour : MonoBehaviour {

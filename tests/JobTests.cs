@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using IxdaRen.SwiftShadows;
+using LostPolygon.SwiftShadows;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

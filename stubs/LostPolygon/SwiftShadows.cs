@@ -1,14 +1,14 @@
-// Stand-in for the SwiftShadows package (IxdaRen.SwiftShadows): the shadow is the renderer's own,
-// nothing is drawn. Not the package itself.
+// Stand-in for the SwiftShadows package (LostPolygon.SwiftShadows): the shadow is the renderer's
+// own, nothing is drawn. Not the package itself.
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace IxdaRen.SwiftShadows
+namespace LostPolygon.SwiftShadows
 {
     public class SwiftShadow : MonoBehaviour { }
 }
 
-namespace IxdaRen.SwiftShadows.Internal
+namespace LostPolygon.SwiftShadows.Internal
 {
     // A Dictionary with the given comparer.
     public class ExposedDictionary<TKey, TValue> : Dictionary<TKey, TValue>

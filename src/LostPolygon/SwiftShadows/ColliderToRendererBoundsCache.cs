@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using IxdaRen.SwiftShadows.Internal;
+using LostPolygon.SwiftShadows.Internal;
 using UnityEngine;
 
-namespace IxdaRen.SwiftShadows {
+namespace LostPolygon.SwiftShadows {
     /// <summary>
     /// Caches render bounds per collider so later lookups skip the renderer query; entries are
     /// never refreshed until Clear.
