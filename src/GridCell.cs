@@ -23,7 +23,7 @@ public class GridCell : MonoBehaviour
 
     public void SpawnObject(int ID, GameObject Obj, Transform Parent, CellProperties ObjectProperties)
     {
-        var IntantiateObject = (GameObject)Instantiate(Obj, this.transform.position, Quaternion.identity);
+        var IntantiateObject = Instantiate(Obj, this.transform.position, Quaternion.identity);
         TempAI = IntantiateObject.GetComponent<AIBehaviour>();
 
         // Transform stuff

@@ -115,7 +115,7 @@ public class MatrixGrid : MonoBehaviour
             for (int j = 0; j < Columns * CellOffset; j += CellOffset)
             {
                 // Instantiation and Rendering
-                var GenerateCell = (GameObject)Instantiate(Cell, Vector3.zero,
+                var GenerateCell = Instantiate(Cell, Vector3.zero,
                                                                             ParentObj.transform.rotation);
                 // Transform stuff                
                 GenerateCell.transform.SetParent(ParentObj);

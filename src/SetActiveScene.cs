@@ -13,8 +13,7 @@ public class SetActiveScene : MonoBehaviour {
 	#region Consolidated Code
 	void Start()
 	{
-		Scene TempScene = SceneManager.GetSceneByName(SceneName);
-		SceneManager.SetActiveScene(TempScene);
+		SceneManager.SetActiveScene(SceneManager.GetSceneByName(SceneName));
 	}
 	#endregion
 	}
