@@ -128,12 +128,12 @@ public class MetaData : MonoBehaviour
 
         // LastChild is taken as the root, so a trailing comment or other node after the root
         // element would be read instead.
-        XmlNodeList OrcsList = xml.LastChild.ChildNodes;
+        XmlNodeList CharactersList = xml.LastChild.ChildNodes;
 
-        for (int i = 0; i < OrcsList.Count; i++)
+        for (int i = 0; i < CharactersList.Count; i++)
         {
             // Parent XML Node (character index)
-            XmlNode TempNode = OrcsList[i];
+            XmlNode TempNode = CharactersList[i];
 
             // Child XML Nodes (character stats)
             var tempName = TempNode["name"].InnerText;
