@@ -55,7 +55,7 @@ public class MetaData : MonoBehaviour
         return new CrossPlatformNotification()
         {
             AlertBody = "Hey Warlord ! Your army needs you !",
-            FireDate = System.DateTime.Now.AddSeconds((double)_fireAfterSec),
+            FireDate = System.DateTime.Now.AddSeconds(_fireAfterSec),
             RepeatInterval = _repeatInterval,
             UserInfo = new Dictionary<string, string>()
             {
